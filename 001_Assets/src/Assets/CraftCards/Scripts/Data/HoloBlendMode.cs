@@ -1,0 +1,13 @@
+namespace CraftCards
+{
+    /// <summary>
+    /// Modos de mistura de cores para o efeito holográfico.
+    /// </summary>
+    public enum HoloBlendMode
+    {
+        Additive,
+        Multiply,
+        Screen,
+        Overlay
+    }
+}
