@@ -76,6 +76,13 @@ namespace CraftCards
 
         public float DynamicYOffset { get; set; } = 0f;
 
+        private void Awake()
+        {
+            // The holo overlay reacts to the card's hover.
+            if (_holoController && TryGetComponent<CardInteraction>(out var interaction))
+                interaction.OnHoverStateChanged += _holoController.SetHoverState;
+        }
+
         /// <summary>
         /// Fits the card data to the visual components.
         /// </summary>
