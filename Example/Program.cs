@@ -16,7 +16,7 @@ namespace CraftCards.Example
                 return 2;
             }
             Scenes.Register(args.Length > 1 ? args[1] : Path.Combine(AppContext.BaseDirectory, "cards.json"));
-            if (scene != "platform") Scenes.Load(scene);
+            Scenes.Load(scene);
 
             string line;
             while ((line = Console.ReadLine()) != null) Commands.Run(line);

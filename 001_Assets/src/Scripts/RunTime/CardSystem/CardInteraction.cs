@@ -212,6 +212,7 @@ namespace CraftCards
             if (IsHovering)
             {
                 IsHovering = false;
+                if (_handManager != null) _handManager.RequestUnhover(this);
                 _hoverIntentActive = false;
                 _needsManualHoverExitCheck = false;
                 _hoverEffect?.ResetImmediate();
