@@ -65,7 +65,6 @@ namespace UnityEngine.InputSystem.Controls
     {
         internal Vector2 value;
         public AxisControl x => new AxisControl(value.x);
-        public AxisControl y => new AxisControl(value.y);
         public Vector2 ReadValue() => value;
     }
 }

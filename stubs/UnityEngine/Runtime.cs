@@ -16,8 +16,7 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; private set; }
-        public static float time => (float)timeAsDouble;
-        public static int frameCount { get; private set; }
+        internal static int frameCount { get; private set; }
         internal static double timeAsDouble { get; private set; }
 
         internal static void Advance(float dt)

@@ -62,11 +62,6 @@ namespace UnityEngine
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (parent == _parent) return;
-            if (parent != null && Subtree().Contains(parent))
-            {
-                Debug.LogError($"Cannot parent '{name}' under its own child '{parent.name}'.");
-                return;
-            }
             var worldPosition = position;
             var worldRotation = rotation;
             var worldScale = lossyScale;
