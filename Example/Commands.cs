@@ -35,7 +35,6 @@ namespace CraftCards.Example
             {
                 Console.WriteLine($"can't run '{line}': {e.Message}");
             }
-            HookEvents();
         }
 
         private static bool RunScene(string[] a)
@@ -185,7 +184,7 @@ namespace CraftCards.Example
 
         private static Vector2 Screen(GameObject go) => go.transform.position;
 
-        /// <summary>The events that fire print a line.</summary>
+        /// <summary>The events that fire print a line: hooked before each command, on all that is there to fire them.</summary>
         private static void HookEvents()
         {
             foreach (var card in UnityEngine.Object.FindObjectsOfType<CardInteraction>().Where(_hooked.Add))
@@ -224,7 +223,7 @@ namespace CraftCards.Example
         private static void WithCard(string name, Action<CardInteraction> action) =>
             With(name, go => { if (go.TryGetComponent<CardInteraction>(out var card)) action(card); else Console.WriteLine($"{name} is not a card"); });
 
-        private static T Part<T>(Component card, string name) =>
+        public static T Part<T>(Component card, string name) =>
             card.GetComponentsInChildren<Transform>(true).First(t => t.name == name).GetComponent<T>();
 
         private static void State()

@@ -81,12 +81,12 @@ namespace CraftCards.Tests
             Assert.All(offered, c => Assert.True(c == null));
             Assert.Equal(3, Cards.Length);
 
-            SetField(Scenes.Upgrade, "_availableUpgrades", Scenes.Pool.Take(2).ToList());
+            Scenes.Set(Scenes.Upgrade, "_availableUpgrades", Scenes.Pool.Take(2).ToList());
             Run("reroll", "wait 0.1");
             Assert.Equal(2, Cards.Select(Commands.CardName).Distinct().Count());
 
             offered = Cards;
-            SetField(Scenes.Upgrade, "_availableUpgrades", new List<CardData>());
+            Scenes.Set(Scenes.Upgrade, "_availableUpgrades", new List<CardData>());
             Run("reroll", "wait 0.1");
             Assert.Equal(offered, Cards);
         }

@@ -32,7 +32,7 @@ namespace CraftCards.Tests
             Assert.Contains("Warning: [DeckManager] Cannot draw: The Deck is empty.", Output);
 
             Scenes.Deck.InitializeDeck();
-            SetField(Scenes.Deck, "_handManager", null);
+            Scenes.Set(Scenes.Deck, "_handManager", null);
             Run("draw");
             Assert.Contains("Error: [DeckManager] Missing references in Inspector.", Output);
             Assert.Equal(5, Scenes.Deck.RemainingCards);

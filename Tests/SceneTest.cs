@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Reflection;
 using CraftCards.Example;
 using UnityEngine;
 using Xunit;
@@ -43,11 +41,6 @@ namespace CraftCards.Tests
 
         protected static CardInteraction Card(string name) => Commands.Find(name).GetComponent<CardInteraction>();
 
-        protected static Transform Part(Component card, string name) =>
-            card.GetComponentsInChildren<Transform>(true).First(t => t.name == name);
-
-        /// <summary>Fills a serialized field as a designer would in the Inspector.</summary>
-        protected static void SetField(object target, string field, object value) =>
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+        protected static Transform Part(Component card, string name) => Commands.Part<Transform>(card, name);
     }
 }
