@@ -1,5 +1,5 @@
 // The host's input and output: each typed command becomes the pointer, gamepad or button events that Unity's input and
-// UI would deliver, or the call a board or element system makes; what happens is printed. Commands are in shared/JOBS.md.
+// UI would deliver, or the call a board or element system makes; what happens is printed. Commands are in README.md.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -242,8 +242,9 @@ namespace CraftCards.Example
             }
             if (Scenes.Deck) Console.WriteLine($"deck {Scenes.Deck.RemainingCards}");
             if (Scenes.Pack)
-                Console.WriteLine(F("pack shown {0} alpha {1:F2} top {2} flash {3:F2}", Scenes.Pack.gameObject.activeSelf,
-                    Scenes.Pack.GetComponent<CanvasGroup>().alpha, ((RectTransform)Scenes.Pack.transform.GetChild(1)).anchoredPosition, Scenes.Flash.color.a));
+                Console.WriteLine(F("pack shown {0} alpha {1:F2} scale {2:F2} top {3} flash {4:F2}", Scenes.Pack.gameObject.activeSelf,
+                    Scenes.Pack.GetComponent<CanvasGroup>().alpha, Scenes.Pack.transform.localScale.x,
+                    ((RectTransform)Scenes.Pack.transform.GetChild(1)).anchoredPosition, Scenes.Flash.color.a));
         }
 
         private static void Show(GameObject go)
