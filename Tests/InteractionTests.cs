@@ -67,6 +67,12 @@ namespace CraftCards.Tests
             Assert.True(card.GetCanvasGroup().blocksRaycasts);
             Assert.Equal(10, card.GetCurrentSortingOrder());
             Assert.True(card.transform.position.y < 200f);
+
+            Run("drag 1 900 700");
+            card.SetDraggable(false);
+            Run("release");
+            Assert.False(card.IsDragging);
+            Assert.True(card.GetCanvasGroup().blocksRaycasts);
         }
 
         [Fact]

@@ -351,7 +351,7 @@ namespace CraftCards
         public void OnEndDrag(PointerEventData eventData)
         {
             if (GameIsPaused) { if (IsDragging) ForceReturnToHand(); return; }
-            if (!_isDraggable) return;
+            if (!_isDraggable && !IsDragging) return;
             EndDrag();
             OnCardDragEnded?.Invoke(this);
         }
