@@ -83,6 +83,9 @@ namespace CraftCards.Tests
         {
             Run("register", "write game.json {\"level\":3} 7", "read game.json");
             Assert.Contains("game.json: version 7, save version 7, text {\"level\":3}", Output);
+
+            Run("write plain.json {\"level\":3}");
+            Assert.Equal(0, Save.GetSaveVersion("plain.json"));
         }
 
         [Fact]
