@@ -13,7 +13,7 @@ namespace CraftCards.Tests
         private static Image Holo(Component card) => Part(card, "Holo").GetComponent<Image>();
         private static Vector4 Offset(Image holo) => holo.material.GetVector(Shader.PropertyToID("_HoloOffset"));
 
-        [Fact] // J3
+        [Fact]
         public void Show_prints_the_face_that_the_card_data_gives()
         {
             Run("show PrismDragon");
@@ -56,7 +56,7 @@ namespace CraftCards.Tests
             Assert.Equal("", TextFormatter.Format(null));
         }
 
-        [Fact] // J4
+        [Fact]
         public void A_holo_overlay_animates_each_frame_and_reaches_its_max_alpha_on_hover()
         {
             var dragon = Card("PrismDragon");

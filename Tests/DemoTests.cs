@@ -14,7 +14,7 @@ namespace CraftCards.Tests
         private static RectTransform Top => (RectTransform)Scenes.Pack.transform.GetChild(1);
         private static RectTransform Body => (RectTransform)Scenes.Pack.transform.GetChild(0);
 
-        [Fact] // J11
+        [Fact]
         public void Dragging_the_pack_past_the_threshold_rips_it_and_the_controller_deals_cards_in_a_line()
         {
             Run("enter Pack");
@@ -57,7 +57,7 @@ namespace CraftCards.Tests
     {
         public UpgradeTests() : base("upgrade") { }
 
-        [Fact] // J12
+        [Fact]
         public void Clicking_an_upgrade_greys_out_the_others_and_deals_new_options()
         {
             var offered = Cards;

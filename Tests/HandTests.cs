@@ -10,7 +10,7 @@ namespace CraftCards.Tests
     {
         public HandTests() : base("hand") { }
 
-        [Fact] // J1
+        [Fact]
         public void Draw_puts_a_rendered_card_at_the_draw_point_and_registers_it_in_the_hand()
         {
             Run("draw");
@@ -38,7 +38,7 @@ namespace CraftCards.Tests
             Assert.Equal(5, Scenes.Deck.RemainingCards);
         }
 
-        [Fact] // J2
+        [Fact]
         public void Cards_fan_out_on_an_arc_or_stand_in_a_line()
         {
             Run("draw", "draw", "draw", "wait 1");

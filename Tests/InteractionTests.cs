@@ -11,7 +11,7 @@ namespace CraftCards.Tests
     {
         public InteractionTests() : base("hand") => Run("draw", "draw", "draw", "wait 1");
 
-        [Fact] // J5
+        [Fact]
         public void Pointer_enter_lifts_scales_and_pops_the_card_to_the_front_and_exit_ends_it_after_a_delay()
         {
             var card = Cards[0];
@@ -47,7 +47,7 @@ namespace CraftCards.Tests
             Assert.Equal(new Color(0f, 1f, 0f), Part(Cards[0], "MiddleBackground").GetComponent<Image>().color);
         }
 
-        [Fact] // J6
+        [Fact]
         public void A_dragged_card_follows_the_pointer_on_top_and_returns_to_the_hand_on_release()
         {
             var card = Cards[0];
@@ -96,7 +96,7 @@ namespace CraftCards.Tests
             Assert.Equal("DragLayer", card.transform.parent.name);
         }
 
-        [Fact] // J7
+        [Fact]
         public void A_click_fires_OnCardClicked_and_plays_the_selection_pop()
         {
             var card = Cards[0];
@@ -126,7 +126,7 @@ namespace CraftCards.Tests
             Assert.True(cards[1].GetCanvasGroup().blocksRaycasts);
         }
 
-        [Fact] // J8
+        [Fact]
         public void A_card_dropped_on_the_board_stays_there_and_one_dropped_on_the_graveyard_is_destroyed()
         {
             var parked = Cards[0];
@@ -143,7 +143,7 @@ namespace CraftCards.Tests
             Assert.True(burnt == null);
         }
 
-        [Fact] // J9
+        [Fact]
         public void Pause_drops_cards_to_base_order_ends_hover_and_drag_and_ignores_input_until_unpaused()
         {
             var cards = Cards;
@@ -159,7 +159,7 @@ namespace CraftCards.Tests
             Assert.True(cards[0].IsHovering);
         }
 
-        [Fact] // J10
+        [Fact]
         public void A_card_at_rest_breathes_and_floats_and_stops_while_hovered()
         {
             var inner = Part(Cards[0], "Inner");

@@ -26,7 +26,7 @@ namespace CraftCards.Tests
 
         private static ICloudSaveService Save => PlatformServiceLocator.CloudSave;
 
-        [Fact] // J13
+        [Fact]
         public void A_registered_offline_platform_unlocks_achievements_and_stats_until_reset()
         {
             Run("register", "achieve FIRST_WIN", "stat WINS 2");
@@ -56,7 +56,7 @@ namespace CraftCards.Tests
             Assert.Contains("Warning: [PlatformServiceLocator]", Output);
         }
 
-        [Fact] // J14
+        [Fact]
         public void Local_cloud_save_writes_reads_checks_and_deletes_under_the_persistent_data_folder()
         {
             Run("register", "write save.json hello 3");
@@ -78,7 +78,7 @@ namespace CraftCards.Tests
             Assert.Equal(-1, Save.GetSaveVersion("short.bin"));
         }
 
-        [Fact] // J15
+        [Fact]
         public void A_version_header_written_through_the_example_is_read_back()
         {
             Run("register", "write game.json {\"level\":3} 7", "read game.json");
