@@ -36,7 +36,7 @@ namespace Forge.Platform.Offline
     /// <summary>Simula Steam Cloud usando Application.persistentDataPath.</summary>
     public class LocalCloudSaveService : ICloudSaveService
     {
-        private const int VersionHeaderSize = 4;
+        private const int VersionHeaderSize = CloudSaveUtils.VersionHeaderSize;
 
         private string SaveDir => Path.Combine(Application.persistentDataPath, "CloudSaves");
 
